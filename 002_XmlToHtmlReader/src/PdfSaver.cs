@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using PdfSharp.Pdf.Outlines;
 
 namespace XmlToHtmlReader
 {
