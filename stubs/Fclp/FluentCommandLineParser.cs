@@ -162,9 +162,7 @@ namespace Fclp
                 }
 
                 string value = null;
-                bool flag;
-                if (i + 1 < args.Length && !args[i + 1].StartsWith("-")
-                    && (option.TakesValue || bool.TryParse(args[i + 1], out flag)))
+                if (option.TakesValue && i + 1 < args.Length && !args[i + 1].StartsWith("-"))
                 {
                     value = args[++i];
                 }
