@@ -12,20 +12,17 @@ namespace Tests
 {
     public class XmlToHtmlReaderTests
     {
-        private const string Stylesheet =
-            "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">" +
-            "<xsl:template match=\"/\"><html><body><h1><xsl:value-of select=\"order/id\"/></h1></body></html>" +
-            "</xsl:template></xsl:stylesheet>";
-
-        /// <summary>A folder holding a.xml and b.xml, with the stylesheet beside it; returns the folder.</summary>
-        private static string TwoOrders(out string xslt)
+        /// <summary>A folder holding a.xml and b.xml, with a stylesheet of this template beside it; returns the folder.</summary>
+        private static string TwoOrders(out string xslt,
+            string template = "<html><body><h1><xsl:value-of select=\"order/id\"/></h1></body></html>")
         {
             var root = ProgramRun.TempFolder();
             var folder = Directory.CreateDirectory(Path.Combine(root, "orders")).FullName;
             File.WriteAllText(Path.Combine(folder, "a.xml"), "<order><id>Order A</id></order>");
             File.WriteAllText(Path.Combine(folder, "b.xml"), "<order><id>Order B</id></order>");
             xslt = Path.Combine(root, "style.xsl");
-            File.WriteAllText(xslt, Stylesheet);
+            File.WriteAllText(xslt, "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">" +
+                "<xsl:template match=\"/\">" + template + "</xsl:template></xsl:stylesheet>");
             return folder;
         }
 
@@ -76,6 +73,17 @@ namespace Tests
                 Assert.Equal("page-break-after", (string)body[1].Attribute("class"));
                 Assert.Equal("page-break-before", (string)body[2].Attribute("class"));
                 Assert.Equal(new[] { "Order A", "Order B" }, new[] { body[0].Value, body[3].Value }.OrderBy(v => v));
+            }
+
+            // Text right inside the body, and output with no html or body at all, keep every file's content.
+            foreach (var template in new[] { "<html><body><xsl:value-of select=\"order/id\"/></body></html>",
+                         "<div><xsl:value-of select=\"order/id\"/></div>" })
+            {
+                using (var writer = XmlToHtmlParser.ParseXml(TwoOrders(out xslt, template), xslt))
+                {
+                    Assert.Contains("Order A", writer.ToString());
+                    Assert.Contains("Order B", writer.ToString());
+                }
             }
         }
 

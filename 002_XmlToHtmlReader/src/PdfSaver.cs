@@ -72,7 +72,7 @@ namespace XmlToHtmlReader
 
         /// <summary>
         /// Converts one HTML string with the external tool and passes the opened result to action;
-        /// both temporary files are deleted only after action returns.
+        /// the temporary files are deleted once action returns or any step fails.
         /// </summary>
         private void Import(string html, Action<PdfDocument> action)
         {
@@ -80,17 +80,24 @@ namespace XmlToHtmlReader
             var file = Path.GetTempFileName() + ".htm";
             var pdfFile = Path.GetTempFileName() + ".pdf";
 
-            File.AppendAllText(file, html); // Salvo su disco l'html
-            CommandExecuter.Execute(WkHtmlPdf, string.Format("\"{0}\" \"{1}\"", file, pdfFile));
-
-            using (var pdf = PdfReader.Open(pdfFile, PdfDocumentOpenMode.Import))
+            try
             {
-                action(pdf);
-            }
+                File.AppendAllText(file, html); // Salvo su disco l'html
+                CommandExecuter.Execute(WkHtmlPdf, string.Format("\"{0}\" \"{1}\"", file, pdfFile));
 
-            // Pulisco i file temporanei
-            File.Delete(pdfFile);
-            File.Delete(file);
+                using (var pdf = PdfReader.Open(pdfFile, PdfDocumentOpenMode.Import))
+                {
+                    action(pdf);
+                }
+            }
+            finally
+            {
+                // Pulisco i file temporanei, anche i .tmp vuoti creati da GetTempFileName
+                File.Delete(pdfFile);
+                File.Delete(file);
+                File.Delete(Path.ChangeExtension(pdfFile, null));
+                File.Delete(Path.ChangeExtension(file, null));
+            }
         }
 
         public void Dispose()

@@ -85,17 +85,17 @@ namespace XmlToHtmlReader
 
                     resultDoc = parsedContent;
                     // local-name() matches html and body whether or not the stylesheet output puts
-                    // them in a namespace.
-                    resultNodes = parsedContent.XPathSelectElement("/*[local-name() = 'html']/*[local-name() = 'body']");
+                    // them in a namespace; output with no html/body pair takes the rest in its root.
+                    resultNodes = parsedContent.XPathSelectElement("/*[local-name() = 'html']/*[local-name() = 'body']") ?? parsedContent.Root;
                 }
                 else
                 {
-                    // Only the children of each later body are taken, so that file's html and body
-                    // wrappers are dropped; as they still belong to their own document, Add
-                    // inserts copies.
+                    // Only the child nodes, text included, of each later body (or of its root when
+                    // it has none) are taken, so that file's html and body wrappers are dropped; as
+                    // they still belong to their own document, Add inserts copies.
                     var nodes =
-                        parsedContent.XPathSelectElements("/*[local-name() = 'html']/*[local-name() = 'body']/*")
-                            .Select(el => el);
+                        (parsedContent.XPathSelectElement("/*[local-name() = 'html']/*[local-name() = 'body']") ?? parsedContent.Root)
+                            .Nodes().Select(el => el);
                     // For files A, B and C the body reads A's content, the two breaks, B's
                     // content, the two breaks, then C's content.
                     resultNodes.Add(PageBreakAfter);
