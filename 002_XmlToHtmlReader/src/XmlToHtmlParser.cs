@@ -95,7 +95,7 @@ namespace XmlToHtmlReader
                     // they still belong to their own document, Add inserts copies.
                     var nodes =
                         (parsedContent.XPathSelectElement("/*[local-name() = 'html']/*[local-name() = 'body']") ?? parsedContent.Root)
-                            .Nodes().Select(el => el);
+                            .Nodes();
                     // For files A, B and C the body reads A's content, the two breaks, B's
                     // content, the two breaks, then C's content.
                     resultNodes.Add(PageBreakAfter);
@@ -198,7 +198,7 @@ namespace XmlToHtmlReader
         /// The transform output must be well-formed XML, because it is parsed back with
         /// XDocument.Parse for the empty-body check.
         /// </summary>
-        private static string TransformHtml(this XslCompiledTransform obj, IXPathNavigable input,
+        private static string TransformHtml(this XslCompiledTransform transform, IXPathNavigable input,
             XsltArgumentList arguments)
         {
             string strout;
@@ -207,8 +207,8 @@ namespace XmlToHtmlReader
             {
                 using (var xw = new XmlNonSelfClosingWriter(sw))
                 {
-                    // trnasform the XML with our XSLT and save it to the output
-                    obj.Transform(input, arguments, xw);
+                    // transform the XML with our XSLT and save it to the output
+                    transform.Transform(input, arguments, xw);
                 }
                 strout = sw.ToString();
                 xout = XDocument.Parse(strout);
@@ -227,13 +227,13 @@ namespace XmlToHtmlReader
                 var node = new XElement("ul");
                 while (iterator.MoveNext())
                 {
-                    var value = iterator.Current;
-                    if (value.IsNode)
+                    var leaf = iterator.Current;
+                    if (leaf.IsNode)
                     {
-                        var strong = new XElement("strong", string.Format("{0}: ", value.Name));
+                        var strong = new XElement("strong", string.Format("{0}: ", leaf.Name));
                         var item = new XElement("li");
                         item.Add(strong);
-                        item.Add(value.Value.Truncate(100));
+                        item.Add(leaf.Value.Truncate(100));
                         node.Add(item);
                     }
                 }
