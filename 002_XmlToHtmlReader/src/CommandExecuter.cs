@@ -12,11 +12,8 @@ namespace XmlToHtmlReader
         /// <summary>
         ///     Execute the command Synchronously.
         /// </summary>
-        /// <param name="cmd"
-        ///     > Command to be executed.</param>
-        /// <param name="arguments
-        ///     "
-        ///     > Parameters for the command.</param>
+        /// <param name="cmd">Command to be executed.</param>
+        /// <param name="arguments">Parameters for the command.</param>
         public static int Execute(string cmd, string arguments)
         {
             using (var proc = new Process())

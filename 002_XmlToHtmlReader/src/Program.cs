@@ -195,7 +195,7 @@ namespace XmlToHtmlReader
             Console.CursorLeft = 35;
             // Reset before the text so the counts and any later output are not painted red.
             Console.BackgroundColor = ConsoleColor.Black;
-            Console.Write((progress).ToString() + " of " + total.ToString() + "    "); //blanks at the end remove any excess
+            Console.Write(progress.ToString() + " of " + total.ToString() + "    "); //blanks at the end remove any excess
         }
     }
 }
